@@ -1,4 +1,5 @@
 // The host's part: loads the plug-in as BepInEx would and plays one run's stages as the game would.
+// Arguments: SEED STAGE..., each STAGE name:natural:room[:Intermission|:final].
 using GuaranteedTurrets;
 using RoR2;
 using System;
@@ -11,7 +12,6 @@ public static class Game
 {
     private static InteractableSpawnCard turretCard;
 
-    // Arguments: SEED STAGE..., each STAGE name:natural:room with an optional :Intermission or :final.
     public static void Main(string[] args)
     {
         GameObject plugin = Start(ulong.Parse(args[0]));

@@ -35,7 +35,6 @@ namespace RoR2
     {
         public static event Action<SceneDirector> onPostPopulateSceneServer;
 
-        // The game calls it once the stage is populated.
         public void PostPopulateScene() => onPostPopulateSceneServer?.Invoke(this);
     }
 
@@ -78,7 +77,6 @@ namespace RoR2
     public class DirectorCore : MonoBehaviour
     {
         public static DirectorCore instance;
-        // How many free spots the stage has.
         public int room;
         private readonly HashSet<int> taken = new HashSet<int>();
 

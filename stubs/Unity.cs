@@ -36,7 +36,6 @@ namespace UnityEngine
 
         public GameObject(string name) => this.name = name;
 
-        // The host empties the scene when a stage loads.
         public static void ClearScene() => scene.Clear();
 
         public T AddComponent<T>() where T : Component, new()
@@ -81,7 +80,6 @@ namespace UnityEngine.AddressableAssets
 {
     public static class Addressables
     {
-        // The game registers its assets here under their keys.
         public static readonly Dictionary<object, object> assets = new Dictionary<object, object>();
 
         public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key)

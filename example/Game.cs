@@ -43,6 +43,7 @@ public static class Game
     {
         string[] parts = (stage + ":").Split(':');
         int room = int.Parse(parts[2]);
+        int natural = Math.Min(int.Parse(parts[1]), room);
         GameObject.ClearScene();
         SceneCatalog.mostRecentSceneDef = new SceneDef
         {
@@ -55,7 +56,7 @@ public static class Game
         DirectorCore.instance.room = room;
 
         Xoroshiro128Plus rng = new Xoroshiro128Plus(Run.instance.seed);
-        for (int placed = 0; placed < Math.Min(int.Parse(parts[1]), room);)
+        for (int placed = 0; placed < natural;)
         {
             if (DirectorCore.instance.TrySpawnObject(new DirectorSpawnRequest(turretCard, null, rng)))
             {
